@@ -1,0 +1,157 @@
+using System.Collections.Generic;
+using UnityEngine;
+using TMPro;
+using System;
+using System.Linq;
+
+/// <summary>
+/// Local leaderboard. Despite the field names, time holds the kill count and treasureCount holds
+/// the level, as the labels show.
+/// </summary>
+public class TresureLeaderboard2 : MonoBehaviour
+{
+    [Header("タイムを表示するTextMeshPro（上位10件）")]
+    public TextMeshProUGUI[] rankTexts;
+
+    [Header("宝箱数を表示するTextMeshPro（上位10件）")]
+    public TextMeshProUGUI[] treasureTexts;
+
+    [Header("現在のモード表示（例：TIME / SCORE）")]
+    public TextMeshProUGUI modeText;
+
+    public AudioClip buttonSound;
+    AudioSource audioSource;
+
+    public GameObject leftImage;
+    public GameObject rightImage;
+    // 各チームのクリアタイムと宝箱数を保持
+    private List<Record> records = new List<Record>();
+    private Dictionary<int, float> teamStartTimes = new Dictionary<int, float>();
+
+    private SortMode currentMode = SortMode.Time;
+
+    void Start()
+    {
+        audioSource = GetComponent<AudioSource>();
+        LoadResults();
+        UpdateLeaderboardUI();
+    }
+
+    void Update()
+    {
+    }
+
+    void SwitchMode(SortMode newMode)
+    {
+        if (currentMode != newMode)
+        {
+            audioSource.PlayOneShot(buttonSound);
+            currentMode = newMode;
+            UpdateLeaderboardUI();
+        }
+    }
+
+    void LoadResults()
+    {
+        records.Clear();
+
+        int count = PlayerPrefs.GetInt("Leaderboard_Count", 0);
+        for (int i = 0; i < count; i++)
+        {
+            float time = PlayerPrefs.GetFloat("Leaderboard_Time_" + i, 0f);
+            int treasure = PlayerPrefs.GetInt("Leaderboard_Treasure_" + i, 0);
+            // Entries of zero are skipped, so a run that ended with zero kills never reloads.
+            if (time > 0f)
+            {
+                records.Add(new Record { time = time, treasureCount = treasure });
+            }
+        }
+    }
+
+    public void StartRun(int teamId)
+    {
+        if (!teamStartTimes.ContainsKey(teamId))
+        {
+            teamStartTimes[teamId] = Time.time;
+        }
+    }
+
+    /// <summary>
+    /// Ignored unless StartRun was called for the same team id; the start time is only cleared,
+    /// never used.
+    /// </summary>
+    public void EndRun(int teamId, int kill, int treasureCount)
+    {
+        if (teamStartTimes.ContainsKey(teamId))
+        {
+            int endTime = kill;
+
+            teamStartTimes.Remove(teamId);
+
+            records.Add(new Record { time = (float)endTime, treasureCount = treasureCount });
+
+            SaveResults();
+
+            UpdateLeaderboardUI();
+        }
+    }
+
+    void UpdateLeaderboardUI()
+    {
+        List<Record> sortedList = new List<Record>(records);
+
+        
+        
+
+        if (currentMode == SortMode.Time)
+        {
+            // The top ten by kills or by level; ties keep their stored order because
+            // OrderByDescending is stable.
+            sortedList = sortedList.OrderByDescending(r => r.time).Take(10).ToList();
+            modeText.text = "Kill";
+        }
+        else
+        {
+            sortedList = sortedList.OrderByDescending(r => r.treasureCount).Take(10).ToList();
+            modeText.text = "Level";
+        }
+
+        // Assumes treasureTexts has at least as many entries as rankTexts.
+        for (int i = 0; i < rankTexts.Length; i++)
+        {
+            if (i < sortedList.Count)
+            {
+                rankTexts[i].text =  $"{(sortedList[i].time)} kill";
+                treasureTexts[i].text = $"Lv{sortedList[i].treasureCount}";
+            }
+            else
+            {
+                rankTexts[i].text = "---";
+                treasureTexts[i].text = "---";
+            }
+        }
+    }
+
+    /// <summary>
+    /// Writes every record under indexes 0..Count-1, with nothing trimmed, so the stored list keeps
+    /// growing with each run.
+    /// </summary>
+    public void SaveResults()
+    {
+        for (int i = 0; i < records.Count; i++)
+        {
+            PlayerPrefs.SetFloat("Leaderboard_Time_" + i, records[i].time);
+            PlayerPrefs.SetInt("Leaderboard_Treasure_" + i, records[i].treasureCount);
+        }
+        PlayerPrefs.SetInt("Leaderboard_Count", records.Count);
+        PlayerPrefs.Save();
+    }
+
+    enum SortMode { Time, Score }
+
+    class Record
+    {
+        public float time;
+        public int treasureCount;
+    }
+}
