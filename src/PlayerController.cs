@@ -91,6 +91,7 @@ public class PlayerController : MonoBehaviour
         else
         {
             anim.SetBool("Walk", false);
+            moveInput = Vector2.zero;
         }
 
         // ★ ギアを発射
