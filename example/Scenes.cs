@@ -25,7 +25,7 @@ public static class Scenes
     {
         if (scene.name == "Logo") new GameObject("Logo").AddComponent<Logo>();
         if (scene.name == "Title") Title();
-        if (scene.name == "Main") Main();
+        if (scene.name == "Main") Round();
     }
 
     static AudioClip Clip(string name) => new AudioClip { name = name };
@@ -65,7 +65,7 @@ public static class Scenes
         return prefab;
     }
 
-    static void Main()
+    static void Round()
     {
         var gm = Add<AudioSource>("GameManager").gameObject.AddComponent<GameManager>();
 
