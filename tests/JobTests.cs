@@ -177,9 +177,11 @@ public class JobTests
         var gm = Play.Round();
         Play.Freeze();
         var controller = gm.player.GetComponent<PlayerController>();
+        gm.allRewards.RemoveAll(r => r.name == "Life Time" || r.name == "Stop");
         gm.AddExp(27);
         Assert.True(gm.reward1.activeSelf && gm.reward2.activeSelf && gm.reward3.activeSelf);
         Assert.Equal(new[] { "RANK 1", "RANK 2", "RANK 3" }, gm.rankText.Select(Play.Text));
+        Assert.Equal(new[] { "Speed", "Shield", "Gear Shoot" }, gm.rewardTypeText.Select(Play.Text));
         Assert.False(gm.enemyMaster.activeSelf || controller.enabled);
         Play.Press(KeyCode.F3);
         Assert.True(gm.reward1.activeSelf);
@@ -189,6 +191,7 @@ public class JobTests
         Engine.Run(0.2f);
         Assert.False(gm.reward1.activeSelf);
         Assert.True(gm.enemyMaster.activeSelf && controller.enabled);
+        Assert.False(controller.shield.activeSelf || controller.shootGear);
         Assert.Equal(101, gm.hpBar.max);
         Assert.Equal(2, GameManager.m_level);
     }

@@ -173,7 +173,7 @@ public class RuleTests
     public void Spawner_kinds_follow_the_level_and_Enemy3_spits_missiles()
     {
         var gm = Play.Round();
-        foreach (var (level, kinds) in new[] { (4, "12"), (7, "123"), (10, "34") })
+        foreach (var (level, kinds) in new[] { (4, "12"), (6, "123"), (10, "34") })
         {
             GameManager.m_level = level;
             foreach (var enemy in Play.Enemies) Object.Destroy(enemy);
