@@ -9,7 +9,11 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 bool quit = false;
-Application.quitting += () => quit = true;
+Application.quitting += () =>
+{
+    quit = true;
+    Console.WriteLine("quit");
+};
 SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("scene: " + scene.name);
 Scenes.Start();
 var arrows = new Dictionary<string, (string axis, float value)>
