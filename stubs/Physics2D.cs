@@ -12,9 +12,13 @@ namespace UnityEngine
     {
         public bool isTrigger;
 
-        internal static bool Overlap(Collider2D a, Collider2D b) =>
-            a is CircleCollider2D ca ? (b is CircleCollider2D cb ? ca.Touches(cb) : b is EdgeCollider2D eb && eb.Touches(ca))
-            : a is EdgeCollider2D ea && b is CircleCollider2D cc && ea.Touches(cc);
+        internal static bool Overlap(Collider2D a, Collider2D b) => (a, b) switch
+        {
+            (CircleCollider2D circle, CircleCollider2D other) => circle.Touches(other),
+            (EdgeCollider2D edge, CircleCollider2D circle) => edge.Touches(circle),
+            (CircleCollider2D circle, EdgeCollider2D edge) => edge.Touches(circle),
+            _ => false,
+        };
     }
 
     public class CircleCollider2D : Collider2D
