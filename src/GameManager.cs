@@ -66,7 +66,7 @@ public class GameManager : MonoBehaviour
     float HPMAX = 100; // Max player HP
     public int m_basicExp = 0; // How much exp already had
     /// <summary>
-    /// Static fields keep their values across scene loads. Start resets m_level but not m_exp or
+    /// Static fields keep their values across scene loads. Start resets m_level and m_exp but not
     /// m_nextExpBase.
     /// </summary>
     public static int m_nextExpBase = 0; 
@@ -151,6 +151,7 @@ public class GameManager : MonoBehaviour
         playerC = player.GetComponent<PlayerController>();
         health = HPMAX;
         audioSource = GetComponent<AudioSource>();
+        m_exp = 0;
         // The first experience target comes from the starting level. At level 1 that is round(15 +
         // 8 + 4) = 27.
         m_needExp = GetNeedExp(m_level);
@@ -543,6 +544,7 @@ public class GameManager : MonoBehaviour
             inRanking = true;
             bgm1.SetActive(false);
             bgm2.SetActive(false);
+            bgmSpecial.SetActive(false);
             bgm3.SetActive(true);
             rankL.EndRun(0, killCount, m_level);
             rankingPanel.SetActive(true);
@@ -643,6 +645,7 @@ public class GameManager : MonoBehaviour
         // delta runs from 0 at level 1 to 1 at m_levelMax. It is not used below.
         float delta = (m_level - 1) / (float)(m_levelMax - 1);
         bgm1.SetActive(false);
+        bgmSpecial.SetActive(false);
         bgm2.SetActive(true);
         reward1.SetActive(true);
         reward2.SetActive(true);

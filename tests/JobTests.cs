@@ -54,11 +54,13 @@ public class JobTests
     }
 
     [Fact]
-    public void Round_starts_in_the_normal_mode_with_saved_gems_and_the_start_panel_then_counts_down_from_30()
+    public void Round_starts_in_the_normal_mode_with_saved_gems_and_no_experience_and_the_start_panel_then_counts_down_from_30()
     {
+        Play.Round(special: true).AddExp(100);
         var gm = Play.Round(saved: () => PlayerPrefs.SetString("GemsOwned", "1" + new string('0', 18)));
         Assert.True(gm.bgm1.activeSelf && gm.stageNormal.activeSelf && !gm.bgmSpecial.activeSelf && !gm.stageSpecial.activeSelf);
         Assert.Equal(1, GameManager.m_level);
+        Assert.Equal(0, gm.expBar.current);
         Assert.Equal(1, gm.player.GetComponent<LineBox>().GetGemState(0));
         Engine.Run(2.9f);
         Assert.True(gm.startPanel.activeSelf);

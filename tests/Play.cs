@@ -36,7 +36,6 @@ static class Play
         PlayerPrefs.DeleteAll();
         saved?.Invoke();
         Title3.modeSelect = special;
-        GameManager.m_exp = 0;
         Scene("Main");
         return GameObject.Find("GameManager").GetComponent<GameManager>();
     }
