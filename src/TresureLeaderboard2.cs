@@ -60,8 +60,8 @@ public class TresureLeaderboard2 : MonoBehaviour
         {
             float time = PlayerPrefs.GetFloat("Leaderboard_Time_" + i, 0f);
             int treasure = PlayerPrefs.GetInt("Leaderboard_Treasure_" + i, 0);
-            // Entries of zero are skipped, so a run that ended with zero kills never reloads.
-            if (time > 0f)
+            // Missing entries are skipped; a run that ended with zero kills reloads like the others.
+            if (PlayerPrefs.HasKey("Leaderboard_Time_" + i))
             {
                 records.Add(new Record { time = time, treasureCount = treasure });
             }

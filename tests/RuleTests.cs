@@ -127,7 +127,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void Ranking_shows_the_top_10_by_kills_and_skips_saved_runs_of_zero_kills()
+    public void Ranking_shows_the_top_10_by_kills_with_the_saved_runs_of_zero_kills()
     {
         var kills = new[] { 3, 0, 7 }.Concat(Enumerable.Range(1, 12).Select(i => i * 10)).ToArray();
         Play.Round(saved: () =>
@@ -140,8 +140,8 @@ public class RuleTests
             }
         });
         var ranking = GameObject.Find("Ranking").GetComponent<TresureLeaderboard2>();
-        Assert.Equal(new[] { "7 kill", "3 kill", "---" }, ranking.rankTexts.Take(3).Select(t => t.text));
-        Assert.Equal(new[] { "Lv2", "Lv0", "---" }, ranking.treasureTexts.Take(3).Select(t => t.text));
+        Assert.Equal(new[] { "7 kill", "3 kill", "0 kill", "---" }, ranking.rankTexts.Take(4).Select(t => t.text));
+        Assert.Equal(new[] { "Lv2", "Lv0", "Lv1", "---" }, ranking.treasureTexts.Take(4).Select(t => t.text));
 
         PlayerPrefs.SetInt("Leaderboard_Count", kills.Length);
         Play.Scene("Main");
