@@ -150,12 +150,13 @@ public class PlayerController : MonoBehaviour
 
     public void ShieldOn(float value)
     {
-        // Overlapping calls run separate coroutines; the first to end turns the shield off even if
-        // a later one has time left.
-        StartCoroutine(Shield(value));
+        // A later call replaces the running shield, which then lasts the later value.
+        if (shieldRoutine != null) StopCoroutine(shieldRoutine);
+        shieldRoutine = StartCoroutine(Shield(value));
     }
 
     bool shieldOn = false;
+    Coroutine shieldRoutine;
 
     private IEnumerator Shield(float val)
     {

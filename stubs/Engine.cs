@@ -103,7 +103,10 @@ namespace UnityEngine
         public bool enabled = true;
     }
 
-    public class Coroutine { }
+    public class Coroutine
+    {
+        internal IEnumerator routine;
+    }
 
     public class WaitForSeconds
     {
@@ -128,8 +131,10 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             Engine.Resume(this, routine);
-            return new Coroutine();
+            return new Coroutine { routine = routine };
         }
+
+        public void StopCoroutine(Coroutine coroutine) => Engine.Stop(coroutine.routine);
     }
 
     public static class Time
@@ -218,6 +223,8 @@ namespace UnityEngine
             action();
             yield break;
         }
+
+        internal static void Stop(IEnumerator routine) => timers.RemoveAll(t => t.routine == routine);
 
         internal static void Later(MonoBehaviour owner, double delay, IEnumerator routine) => timers.Add((owner, now + delay, routine));
 
