@@ -53,8 +53,7 @@ public class GameManager : MonoBehaviour
     public Sprite[] gemSprite;
     public Sprite defaultSprite;
     /// <summary>
-    /// Holds one state per gem slot, 19 slots. AllGemsCollected also loops to 19, so both must
-    /// change together.
+    /// Holds one state per gem slot, 19 slots.
     /// </summary>
     int[] getGemOK = new int[19];
     public GameObject gemPanel;
@@ -121,9 +120,8 @@ public class GameManager : MonoBehaviour
             bgmSpecial.SetActive(true);
             stageNormal.SetActive(false);
             stageSpecial.SetActive(true);
-            // Sets m_level to 10 whatever it held before. The special mode starts at level 10 and
-            // the normal mode at level 1.
-            m_level = m_level - m_level + 10;
+            // The special mode starts at level 10 and the normal mode at level 1.
+            m_level = 10;
         } else
         {
             bgm1.SetActive(true);
@@ -132,7 +130,7 @@ public class GameManager : MonoBehaviour
             stageNormal.SetActive(true);
             stageSpecial.SetActive(false);
             bgmSpecial.SetActive(false);
-            m_level = m_level - m_level + 1;
+            m_level = 1;
         }
         gemA = player.GetComponent<LineBox>();
         gemA.LoadGems();
@@ -332,7 +330,7 @@ public class GameManager : MonoBehaviour
     }
     bool AllGemsCollected()
     {
-        for (int i = 0; i < 19; i++)
+        for (int i = 0; i < getGemOK.Length; i++)
         {
             if (getGemOK[i] != 1)
             {
@@ -642,8 +640,6 @@ public class GameManager : MonoBehaviour
         playerCamera.SetActive(false);
         rewardCamera.SetActive(true);
         expBar.UpdateBar(m_exp, m_needExp);
-        // delta runs from 0 at level 1 to 1 at m_levelMax. It is not used below.
-        float delta = (m_level - 1) / (float)(m_levelMax - 1);
         bgm1.SetActive(false);
         bgmSpecial.SetActive(false);
         bgm2.SetActive(true);
