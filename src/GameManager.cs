@@ -229,7 +229,7 @@ public class GameManager : MonoBehaviour
                     PlayerPrefs.SetInt("SP", 0);
                 }
                 audioSource.PlayOneShot(buttonSound);
-                Invoke("GameOver2", 2);
+                Invoke("ToGameOverScreen", 2);
                 Invoke("ButtonDelay", 2.2f);
             }
         }
@@ -239,7 +239,7 @@ public class GameManager : MonoBehaviour
             {
                 buttonOnce = true;
                 audioSource.PlayOneShot(buttonSound);
-                Invoke("GameOver3", 2);
+                Invoke("ToGemScreen", 2);
                 Invoke("ButtonDelay", 2.2f);
             }
         }
@@ -548,7 +548,7 @@ public class GameManager : MonoBehaviour
             rankingPanel.SetActive(true);
         }
     }
-    void GameOver2()
+    void ToGameOverScreen()
     {
         if (!gameOverOK)
         {
@@ -558,7 +558,7 @@ public class GameManager : MonoBehaviour
             gameOverPanel.SetActive(true);
         }
     }
-    void GameOver3()
+    void ToGemScreen()
     {
         if (!gemOK)
         {
