@@ -5,8 +5,7 @@ using System;
 using System.Linq;
 
 /// <summary>
-/// Local leaderboard. Despite the field names, time holds the kill count and treasureCount holds
-/// the level, as the labels show.
+/// Local leaderboard of each run's kill count and level.
 /// </summary>
 public class TresureLeaderboard2 : MonoBehaviour
 {
@@ -58,12 +57,12 @@ public class TresureLeaderboard2 : MonoBehaviour
         int count = PlayerPrefs.GetInt("Leaderboard_Count", 0);
         for (int i = 0; i < count; i++)
         {
-            float time = PlayerPrefs.GetFloat("Leaderboard_Time_" + i, 0f);
-            int treasure = PlayerPrefs.GetInt("Leaderboard_Treasure_" + i, 0);
+            float kills = PlayerPrefs.GetFloat("Leaderboard_Time_" + i, 0f);
+            int level = PlayerPrefs.GetInt("Leaderboard_Treasure_" + i, 0);
             // Missing entries are skipped; a run that ended with zero kills reloads like the others.
             if (PlayerPrefs.HasKey("Leaderboard_Time_" + i))
             {
-                records.Add(new Record { time = time, treasureCount = treasure });
+                records.Add(new Record { kills = kills, level = level });
             }
         }
     }
@@ -80,15 +79,13 @@ public class TresureLeaderboard2 : MonoBehaviour
     /// Ignored unless StartRun was called for the same team id; the start time is only cleared,
     /// never used.
     /// </summary>
-    public void EndRun(int teamId, int kill, int treasureCount)
+    public void EndRun(int teamId, int kills, int level)
     {
         if (teamStartTimes.ContainsKey(teamId))
         {
-            int endTime = kill;
-
             teamStartTimes.Remove(teamId);
 
-            records.Add(new Record { time = (float)endTime, treasureCount = treasureCount });
+            records.Add(new Record { kills = kills, level = level });
 
             SaveResults();
 
@@ -107,12 +104,12 @@ public class TresureLeaderboard2 : MonoBehaviour
         {
             // The top ten by kills or by level; ties keep their stored order because
             // OrderByDescending is stable.
-            sortedList = sortedList.OrderByDescending(r => r.time).Take(10).ToList();
+            sortedList = sortedList.OrderByDescending(r => r.kills).Take(10).ToList();
             modeText.text = "Kill";
         }
         else
         {
-            sortedList = sortedList.OrderByDescending(r => r.treasureCount).Take(10).ToList();
+            sortedList = sortedList.OrderByDescending(r => r.level).Take(10).ToList();
             modeText.text = "Level";
         }
 
@@ -121,8 +118,8 @@ public class TresureLeaderboard2 : MonoBehaviour
         {
             if (i < sortedList.Count)
             {
-                rankTexts[i].text =  $"{(sortedList[i].time)} kill";
-                treasureTexts[i].text = $"Lv{sortedList[i].treasureCount}";
+                rankTexts[i].text = $"{sortedList[i].kills} kill";
+                treasureTexts[i].text = $"Lv{sortedList[i].level}";
             }
             else
             {
@@ -140,8 +137,8 @@ public class TresureLeaderboard2 : MonoBehaviour
     {
         for (int i = 0; i < records.Count; i++)
         {
-            PlayerPrefs.SetFloat("Leaderboard_Time_" + i, records[i].time);
-            PlayerPrefs.SetInt("Leaderboard_Treasure_" + i, records[i].treasureCount);
+            PlayerPrefs.SetFloat("Leaderboard_Time_" + i, records[i].kills);
+            PlayerPrefs.SetInt("Leaderboard_Treasure_" + i, records[i].level);
         }
         PlayerPrefs.SetInt("Leaderboard_Count", records.Count);
         PlayerPrefs.Save();
@@ -151,7 +148,7 @@ public class TresureLeaderboard2 : MonoBehaviour
 
     class Record
     {
-        public float time;
-        public int treasureCount;
+        public float kills;
+        public int level;
     }
 }
