@@ -104,7 +104,7 @@ public class LineBox : MonoBehaviour
         // 現在のポリゴンのコピーを作成
         List<Vector3> currentPolygon = new List<Vector3>(points);
 
-        // **LineRenderer の描画はそのまま残す！**
+        // LineRenderer の描画はそのまま残す！
         if (trailL.LineColor())
         {
             audioSource.PlayOneShot(closedSound);
@@ -112,7 +112,7 @@ public class LineBox : MonoBehaviour
             KillEnemiesInside(currentPolygon);
         }
 
-        // **次の図形を描くためにリセット**
+        // 次の図形を描くためにリセット
         ResetPolygon();
     }
 
@@ -249,8 +249,8 @@ public class LineBox : MonoBehaviour
         List<Vector3> trailPoints = trailLine.GetPoints();
         if (trailPoints.Count < 2) return;
 
-        GameObject[] enemies2 = GameObject.FindGameObjectsWithTag("Enemy");
-        foreach (GameObject enemy in enemies2)
+        GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
+        foreach (GameObject enemy in enemies)
         {
             // A fixed hit radius, independent of the enemy's collider size.
             float enemyRadius = 0.5f;
@@ -300,9 +300,9 @@ public class LineBox : MonoBehaviour
         {
             return;
         }
-        // Random.Range with ints excludes the maximum, so this gives 0..18, one index per
-        // ownership flag; gemObject needs at least 19 entries.
-        int idx = UnityEngine.Random.Range(0, 19);
+        // Random.Range with ints excludes the maximum, so this gives one index per ownership flag;
+        // gemObject needs at least 19 entries.
+        int idx = UnityEngine.Random.Range(0, playerHasGem.Length);
 
         if (!playerHasGem[idx])
         {
@@ -340,7 +340,7 @@ public class LineBox : MonoBehaviour
     {
         List<int> unobtainedList = new List<int>();
 
-        for (int i = 0; i < 19; i++)
+        for (int i = 0; i < playerHasGem.Length; i++)
         {
             if (!playerHasGem[i])
             {
@@ -365,7 +365,7 @@ public class LineBox : MonoBehaviour
     {
         StringBuilder sb = new StringBuilder();
 
-        for (int i = 0; i < 19; i++)
+        for (int i = 0; i < playerHasGem.Length; i++)
         {
             sb.Append(playerHasGem[i] ? "1" : "0"); // 1 = 所持, 0 = 未所持
         }
@@ -388,9 +388,9 @@ public class LineBox : MonoBehaviour
 
         // Any missing or wrong-length data resets every gem to unowned rather than partly loading
         // it.
-        if (!string.IsNullOrEmpty(savedData) && savedData.Length == 19)
+        if (!string.IsNullOrEmpty(savedData) && savedData.Length == playerHasGem.Length)
         {
-            for (int i = 0; i < 19; i++)
+            for (int i = 0; i < playerHasGem.Length; i++)
             {
                 playerHasGem[i] = savedData[i] == '1';
             }
