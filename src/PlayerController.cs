@@ -80,7 +80,7 @@ public class PlayerController : MonoBehaviour
                 moveInput = Vector2.zero; // 停止
             }
 
-            // ★ 最後に移動した方向を記録
+            // 最後に移動した方向を記録
             if (moveInput != Vector2.zero)
             {
                 // Remembered so gears still fire in the last facing when standing still; it starts
@@ -94,7 +94,7 @@ public class PlayerController : MonoBehaviour
             moveInput = Vector2.zero;
         }
 
-        // ★ ギアを発射
+        // ギアを発射
         if (shootGear && Time.time >= lastGearTime + gearCooldown)
         {
             FireGear();
@@ -113,7 +113,7 @@ public class PlayerController : MonoBehaviour
         audioSource.PlayOneShot(footSound); // 歩行時の音を再生
     }
 
-    // ★ ギアの生成と方向付け
+    // ギアの生成と方向付け
     public float gearSpawnDistance = 0.8f;
     public GameObject gearPrefab;
     public float gearCooldown = 3f;
@@ -182,7 +182,7 @@ public class PlayerController : MonoBehaviour
                 int gemNumber = collision.gameObject.GetComponent<Gem>().GemReturn();
                 Destroy(collision.gameObject); // オブジェクトを削除
                 manager.GetGem(gemNumber);
-                Invoke("ItemD", 0.3f);
+                Invoke("ItemDelay", 0.3f);
             }
         }
 
@@ -216,7 +216,7 @@ public class PlayerController : MonoBehaviour
         
     }
 
-    private void ItemD()
+    private void ItemDelay()
     {
         itemOnce = false;
     }

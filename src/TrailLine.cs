@@ -57,14 +57,14 @@ public class TrailLine : MonoBehaviour
     }
     public void ClearTrail()
     {
-        // **LineRenderer は削除しない**
+        // LineRenderer は削除しない
         Debug.Log("LINECLEAR");
 
-        // **トレイルポイントのリストをクリア**
+        // トレイルポイントのリストをクリア
         points.Clear();
         pointTimes.Clear();
 
-        // **LineRenderer の位置をリセット**
+        // LineRenderer の位置をリセット
         line.positionCount = 0;
     }
 
